@@ -1,0 +1,642 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Text.RegularExpressions;
+using System.Data.SqlClient;
+using System;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace YouTubeVideoScriptor
+{
+    /// <summary>
+    /// DataGridView with right-button drag fill, Delete to reset cells, and clipboard copy and
+    /// paste. A fill is active only while the start and end indices are non-negative; -1 means no
+    /// fill.
+    /// </summary>
+    public class VideoDataGridView : DataGridView
+    {
+        /// <summary>
+        /// Top-left cell of the fill source; in single-cell mode, the source cell itself.
+        /// </summary>
+        private int m_AutoFillRowStartIndex;
+        private int m_AutoFillColumnStartIndex;
+        /// <summary>
+        /// Cell the fill extends to, updated during the drag.
+        /// </summary>
+        private int m_AutoFillRowEndIndex;
+        private int m_AutoFillColumnEndIndex;
+        /// <summary>
+        /// True when the right-click came with more than one cell selected; chooses block
+        /// repetition over single-value copy.
+        /// </summary>
+        private bool m_AutoFillMultipleCells;
+        /// <summary>
+        /// Bottom-right cell of the source block, read only in multi-cell mode.
+        /// </summary>
+        private int m_AutoFillRowStartIndex2;
+        private int m_AutoFillColumnStartIndex2;
+
+        public VideoDataGridView()
+            : base()
+        {
+            this.PreviewKeyDown += new PreviewKeyDownEventHandler(VideoDataGridView_PreviewKeyDown);
+            // Without AllowDrop the grid gets no OnDragOver or OnDragDrop, so a started fill never
+            // completes.
+            this.AllowDrop = true;
+            this.m_AutoFillRowStartIndex = -1;
+            this.m_AutoFillColumnStartIndex = -1;
+            this.m_AutoFillRowEndIndex = -1;
+            this.m_AutoFillColumnEndIndex = -1;
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            DataGridView.HitTestInfo hitTest = this.HitTest(e.X, e.Y);
+
+            if (hitTest.Type == DataGridViewHitTestType.Cell && e.Button == MouseButtons.Right)
+            {
+                Size dragSize = SystemInformation.DragSize;
+
+                // The source is the bounding box of the selection, whether or not the selection is
+                // rectangular; the clicked cell is not used.
+                if (this.SelectedCells.Count > 1)
+                {
+                    this.m_AutoFillMultipleCells = true;
+
+                    foreach (DataGridViewCell cell in this.SelectedCells)
+                    {
+                        if (this.m_AutoFillRowStartIndex == -1 || cell.RowIndex <= this.m_AutoFillRowStartIndex)
+                        {
+                            this.m_AutoFillRowStartIndex = cell.RowIndex;
+                        }
+
+                        if (this.m_AutoFillRowStartIndex2 == -1 || cell.RowIndex >= this.m_AutoFillRowStartIndex2)
+                        {
+                            this.m_AutoFillRowStartIndex2 = cell.RowIndex;
+                        }
+
+                        if (this.m_AutoFillColumnStartIndex == -1 || cell.ColumnIndex <= this.m_AutoFillColumnStartIndex)
+                        {
+                            this.m_AutoFillColumnStartIndex = cell.ColumnIndex;
+                        }
+
+                        if (this.m_AutoFillColumnStartIndex2 == -1 || cell.ColumnIndex >= this.m_AutoFillColumnStartIndex2)
+                        {
+                            this.m_AutoFillColumnStartIndex2 = cell.ColumnIndex;
+                        }
+
+                        // The end starts at the block's bottom-right, so before any drag-over the
+                        // target equals the source.
+                        this.m_AutoFillRowEndIndex = this.m_AutoFillRowStartIndex2;
+                        this.m_AutoFillColumnEndIndex = this.m_AutoFillColumnStartIndex2;
+                    }
+                }
+                else
+                {
+                    this.m_AutoFillMultipleCells = false;
+                    this.m_AutoFillRowStartIndex = hitTest.RowIndex;
+                    this.m_AutoFillColumnStartIndex = hitTest.ColumnIndex;
+                    this.m_AutoFillRowEndIndex = hitTest.RowIndex;
+                    this.m_AutoFillColumnEndIndex = hitTest.ColumnIndex;
+                }
+
+                // DoDragDrop blocks until the drag ends, so base.OnMouseDown runs only after the
+                // drop or cancel. The drop reads the stored indices, not this payload.
+                this.DoDragDrop(this[m_AutoFillColumnStartIndex, this.m_AutoFillRowStartIndex], DragDropEffects.Copy);
+            }
+            else
+            {
+                // Any other click clears the fill state, so painting and drop handling do nothing.
+                this.m_AutoFillMultipleCells = false;
+                this.m_AutoFillRowStartIndex = -1;
+                this.m_AutoFillColumnStartIndex = -1;
+                this.m_AutoFillRowEndIndex = -1;
+                this.m_AutoFillColumnEndIndex = -1;
+                this.m_AutoFillColumnStartIndex2 = -1;
+                this.m_AutoFillRowStartIndex2 = -1;
+            }
+            base.OnMouseDown(e);
+        }
+
+        protected override void OnDragOver(DragEventArgs drgevent)
+        {
+            // Only a drag begun by a right-click on this grid has start indices set; other drags
+            // get no Copy effect here.
+            if ((this.m_AutoFillColumnStartIndex != -1) && (this.m_AutoFillRowStartIndex != -1))
+            {
+                drgevent.Effect = DragDropEffects.Copy;
+                // Drag coordinates arrive in screen space.
+                Point point = this.PointToClient(new Point(drgevent.X, drgevent.Y));
+                int columnIndex = this.HitTest(point.X, point.Y).ColumnIndex;
+                int rowIndex = this.HitTest(point.X, point.Y).RowIndex;
+                // Over headers or empty space, the previous end cell is kept.
+                if ((columnIndex != -1) && (rowIndex != -1))
+                {
+                    // Pointing at the bottom row targets the row above it. This keeps the new-row
+                    // placeholder out when AllowUserToAddRows is on.
+                    if (rowIndex == this.RowCount - 1)
+                    {
+                        rowIndex--;
+                    }
+                    if (!this.m_AutoFillMultipleCells)
+                    {
+                        this.m_AutoFillColumnEndIndex = columnIndex;
+                        this.m_AutoFillRowEndIndex = rowIndex;
+                    }
+                    else
+                    {
+                        this.m_AutoFillColumnEndIndex = columnIndex;
+                        this.m_AutoFillRowEndIndex = rowIndex;
+                        // With the pointer left or right of the block, the fill runs sideways, so
+                        // the end row is pinned to the block's bottom row.
+                        if (columnIndex > this.m_AutoFillColumnStartIndex2 || columnIndex < this.m_AutoFillColumnStartIndex)
+                        {
+                            this.m_AutoFillRowEndIndex = this.m_AutoFillRowStartIndex2;
+                        }
+                        else if (rowIndex > this.m_AutoFillRowStartIndex2 || columnIndex < this.m_AutoFillRowStartIndex)
+                        {
+                            this.m_AutoFillColumnEndIndex = this.m_AutoFillColumnStartIndex2;
+                        }
+
+                        // A pointer coordinate inside the block's span snaps to the block's far
+                        // edge. The target then extends the block along rows or along columns.
+                        if (rowIndex >= this.m_AutoFillRowStartIndex && rowIndex <= this.m_AutoFillRowStartIndex2)
+                        {
+                            this.m_AutoFillRowEndIndex = this.m_AutoFillRowStartIndex2;
+                        }
+
+
+                        if (columnIndex >= this.m_AutoFillColumnStartIndex && columnIndex <= this.m_AutoFillColumnStartIndex2)
+                        {
+                            this.m_AutoFillColumnEndIndex = this.m_AutoFillColumnStartIndex2;
+                        }
+                    }
+
+                }
+
+                // Redraws the red target outline on every drag-over.
+                this.Invalidate();
+            }
+            base.OnDragOver(drgevent);
+        }
+
+        protected override void OnDragDrop(DragEventArgs drgevent)
+        {
+            if (!this.m_AutoFillMultipleCells)
+            {
+                if (((this.m_AutoFillColumnStartIndex != -1) &&
+                    (this.m_AutoFillRowStartIndex != -1)) &&
+                    ((this.m_AutoFillColumnEndIndex != -1) && (this.m_AutoFillRowEndIndex != -1)))
+                {
+
+                    // Every other cell in the rectangle between source and end receives this
+                    // value, in any drag direction.
+                    object value = this[this.m_AutoFillColumnStartIndex, this.m_AutoFillRowStartIndex].Value; 
+                    int num;
+                    int minW;
+                    int num3;
+                    int maxW;
+
+                    // Normalised to min and max, so dragging up or left fills the same way as
+                    // dragging down or right.
+                    if (this.m_AutoFillColumnStartIndex > this.m_AutoFillColumnEndIndex)
+                    {
+                        minW = this.m_AutoFillColumnEndIndex;
+                        maxW = this.m_AutoFillColumnStartIndex;
+                    }
+                    else
+                    {
+                        minW = this.m_AutoFillColumnStartIndex;
+                        maxW = this.m_AutoFillColumnEndIndex;
+                    }
+
+                    if (this.m_AutoFillRowStartIndex > this.m_AutoFillRowEndIndex)
+                    {
+                        num = this.m_AutoFillRowEndIndex;
+                        num3 = this.m_AutoFillRowStartIndex;
+                    }
+                    else
+                    {
+                        num = this.m_AutoFillRowStartIndex;
+                        num3 = this.m_AutoFillRowEndIndex;
+                    }
+
+                    for (int H = num; H <= num3; H++)
+                    {
+                        for (int W = minW; W <= maxW; W++)
+                        {
+                            if (H != this.m_AutoFillRowStartIndex || W != this.m_AutoFillColumnStartIndex)
+                            {
+                                try
+                                {
+                                    if (!this[W, H].ReadOnly)
+                                    {
+                                        // Converted to the target column's ValueType. A failed
+                                        // conversion, or a null into a value-type column, throws
+                                        // and leaves that cell unchanged.
+                                        this[W, H].Value = Convert.ChangeType(value, this[W, H].ValueType);
+                                    }
+                                }
+                                catch { }
+                            }
+                        }
+                    }
+
+                }
+            }
+            else
+            {
+                if (this.m_AutoFillColumnStartIndex != -1 &&
+                    this.m_AutoFillRowStartIndex != -1 &&
+                    this.m_AutoFillColumnEndIndex != -1 &&
+                    this.m_AutoFillRowEndIndex != -1)
+                {
+
+                    // When dragged below the block, the block's rows repeat downward over its own
+                    // columns only. Offset totalCount reads the first copied row, which equals the
+                    // block's first row, so copies must be written in order. Example: block rows
+                    // 2–3 dragged to row 7 reads offsets 0,1,2,1, so rows 4–7 get the values of
+                    // rows 2,3,2,3.
+                    if (m_AutoFillRowEndIndex > m_AutoFillRowStartIndex2)
+                    {
+                        int totalCount = m_AutoFillRowStartIndex2 - m_AutoFillRowStartIndex + 1;
+                        int currentCount = 0;
+                        for (int H = m_AutoFillRowStartIndex2 + 1; H <= m_AutoFillRowEndIndex; H++)
+                        {
+                            for (int W = m_AutoFillColumnStartIndex; W <= m_AutoFillColumnStartIndex2; W++)
+                            {
+                                object value = this[W, m_AutoFillRowStartIndex + currentCount].Value; 
+                                try
+                                {
+                                    if (!this[W, H].ReadOnly)
+                                    {
+                                        this[W, H].Value = Convert.ChangeType(value, this[W, H].ValueType);
+                                    }
+                                }
+                                catch { }
+                            }
+                            if (currentCount >= totalCount)
+                            {
+                                currentCount = 0;
+                            }
+                            currentCount++;
+                        }
+                    }
+                    else if (m_AutoFillRowEndIndex < m_AutoFillRowStartIndex)
+                    {
+                        int totalCount = m_AutoFillRowStartIndex2 - m_AutoFillRowStartIndex + 1;
+                        int currentCount = 0;
+                        for (int H = m_AutoFillRowStartIndex - 1; H >= m_AutoFillRowEndIndex; H--)
+                        {
+                            for (int W = m_AutoFillColumnStartIndex; W <= m_AutoFillColumnStartIndex2; W++)
+                            {
+                                object value = this[W, m_AutoFillRowStartIndex2 - currentCount].Value; 
+                                try
+                                {
+
+                                    if (!this[W, H].ReadOnly)
+                                    {
+                                        this[W, H].Value = Convert.ChangeType(value, this[W, H].ValueType);
+                                    }
+                                }
+                                catch { }
+                            }
+                            if (currentCount >= totalCount)
+                            {
+                                currentCount = 0;
+                            }
+                            currentCount++;
+                        }
+                    }
+                    else
+                    {
+                        // The end row lies within the block, so the fill is sideways. The block's
+                        // columns repeat to the right over its own rows, using the same offset
+                        // cycle as the downward case.
+                        if (m_AutoFillColumnEndIndex > m_AutoFillColumnStartIndex2)
+                        {
+                            int totalCount = m_AutoFillColumnStartIndex2 - m_AutoFillColumnStartIndex + 1;
+                            int currentCount = 0;
+                            for (int W = m_AutoFillColumnStartIndex2 + 1; W <= m_AutoFillColumnEndIndex; W++)
+                            {
+                                for (int H = this.m_AutoFillRowStartIndex; H <= m_AutoFillRowStartIndex2; H++)
+                                {
+                                    object value = this[m_AutoFillColumnStartIndex + currentCount, H].Value; 
+                                    try
+                                    {
+                                        if (!this[W, H].ReadOnly)
+                                        {
+                                            this[W, H].Value = Convert.ChangeType(value, this[W, H].ValueType);
+                                        }
+                                    }
+                                    catch { }
+                                }
+                                if (currentCount >= totalCount)
+                                {
+                                    currentCount = 0;
+                                }
+                                currentCount++;
+                            }
+                        }
+                        else if (m_AutoFillColumnEndIndex < m_AutoFillColumnStartIndex)
+                        {
+                            int totalCount = m_AutoFillColumnStartIndex2 - m_AutoFillColumnStartIndex + 1;
+                            int currentCount = 0;
+                            for (int W = m_AutoFillColumnStartIndex - 1; W >= m_AutoFillColumnEndIndex; W--)
+                            {
+                                for (int H = this.m_AutoFillRowStartIndex; H <= m_AutoFillRowStartIndex2; H++)
+                                {
+                                    object value = this[m_AutoFillColumnStartIndex2 - currentCount, H].Value;
+                                    try
+                                    {
+                                        if (!this[W, H].ReadOnly)
+                                        {
+                                            this[W, H].Value = Convert.ChangeType(value, this[W, H].ValueType);
+                                        }
+                                    }
+                                    catch { }
+                                }
+                                if (currentCount >= totalCount)
+                                {
+                                    currentCount = 0;
+                                }
+                                currentCount++;
+                            }
+                        }
+                    }
+                }
+            }
+
+            // State is cleared on every drop, whether or not a fill ran. The outline then
+            // disappears on the repaint Invalidate requests.
+            this.m_AutoFillMultipleCells = false;
+            this.m_AutoFillRowStartIndex = -1;
+            this.m_AutoFillColumnStartIndex = -1;
+            this.m_AutoFillRowEndIndex = -1;
+            this.m_AutoFillColumnEndIndex = -1;
+            this.m_AutoFillColumnStartIndex2 = -1;
+            this.m_AutoFillRowStartIndex2 = -1;
+            this.Invalidate();
+            this.EndEdit();
+            base.OnDragDrop(drgevent);
+        }
+
+        /// <summary>
+        /// Draws the fill outline while each cell paints: red 1px around the source-to-target
+        /// range, and blue 2px around the source cell or block.
+        /// </summary>
+        protected override void OnCellPainting(DataGridViewCellPaintingEventArgs e)
+        {
+            if (!this.m_AutoFillMultipleCells)
+            {
+                if (((this.m_AutoFillColumnStartIndex != -1) &&
+                   (this.m_AutoFillRowStartIndex != -1)) &&
+                   ((this.m_AutoFillColumnEndIndex != -1) && (this.m_AutoFillRowEndIndex != -1)))
+                {
+                    Pen pen = new Pen(Color.Red, 1f);
+                    Pen pen2 = new Pen(Color.Blue, 2f);
+                    Rectangle rectangle = this.GetCellDisplayRectangle(this.m_AutoFillColumnStartIndex, this.m_AutoFillRowStartIndex, false);
+                    Rectangle rectangle2 = this.GetCellDisplayRectangle(this.m_AutoFillColumnEndIndex, this.m_AutoFillRowEndIndex, false);
+
+                    // Spans from the leftmost to the rightmost of the two cells. Example: source
+                    // at X=100 and target at X=200 with width 60 give X=100, width 160.
+                    int width, X;
+                    if (rectangle2.X > rectangle.X)
+                    {
+                        width = (rectangle2.X - rectangle.X) + rectangle2.Width;
+                        X = rectangle.X;
+                    }
+                    else
+                    {
+                        width = (rectangle.X - rectangle2.X) + rectangle.Width;
+                        X = rectangle2.X;
+                    }
+
+                    int height, Y;
+                    if (rectangle2.Y > rectangle.Y)
+                    {
+                        height = (rectangle2.Y - rectangle.Y) + rectangle2.Height;
+                        Y = rectangle.Y;
+                    }
+                    else
+                    {
+                        height = (rectangle.Y - rectangle2.Y) + rectangle.Height;
+                        Y = rectangle2.Y;
+                    }
+
+                    Rectangle rect = new Rectangle(X, Y, width, height);
+                    e.Graphics.DrawRectangle(pen, rect);
+                    e.Graphics.DrawRectangle(pen2, rectangle);
+                }
+            }
+            else
+            {
+                if (this.m_AutoFillColumnStartIndex != -1 &&
+                    this.m_AutoFillRowStartIndex != -1 &&
+                    this.m_AutoFillColumnEndIndex != -1 &&
+                    this.m_AutoFillRowEndIndex != -1)
+                {
+                    Pen pen = new Pen(Color.Red, 1f);
+                    Pen pen2 = new Pen(Color.Blue, 2f);
+                    Rectangle rectangle = this.GetCellDisplayRectangle(m_AutoFillColumnStartIndex, m_AutoFillRowStartIndex, false);
+                    Rectangle rectangle0 = this.GetCellDisplayRectangle(m_AutoFillColumnStartIndex2, m_AutoFillRowStartIndex2, false);
+                    Rectangle rectangle2 = this.GetCellDisplayRectangle(this.m_AutoFillColumnEndIndex, this.m_AutoFillRowEndIndex, false);
+
+                    int width, X;
+                    if (rectangle2.X > rectangle.X)
+                    {
+                        width = (rectangle2.X - rectangle.X) + rectangle2.Width;
+                        X = rectangle.X;
+                    }
+                    else
+                    {
+                        width = (rectangle.X - rectangle2.X) + rectangle.Width;
+                        X = rectangle2.X;
+                    }
+
+                    int height, Y;
+                    if (rectangle2.Y > rectangle.Y)
+                    {
+                        height = (rectangle2.Y - rectangle.Y) + rectangle2.Height;
+                        Y = rectangle.Y;
+                    }
+                    else
+                    {
+                        height = (rectangle.Y - rectangle2.Y) + rectangle.Height;
+                        Y = rectangle2.Y;
+                    }
+
+                    Rectangle rect = new Rectangle(X, Y, width, height);
+                    e.Graphics.DrawRectangle(pen, rect);
+                    // The blue frame runs from the block's top-left cell to the far edge of its
+                    // bottom-right cell.
+                    e.Graphics.DrawRectangle(pen2, new Rectangle(rectangle.X, rectangle.Y, (rectangle0.X - rectangle.X) + rectangle0.Width, (rectangle0.Y - rectangle.Y) + rectangle0.Height));
+                }
+            }
+            base.OnCellPainting(e);
+        }
+
+        void VideoDataGridView_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+        {
+            // Delete gives each selected cell the value a new row would start with.
+            if (e.KeyCode == Keys.Delete)
+            {
+                if (this.SelectedCells.Count > 0)
+                {
+                    foreach (var cell in this.SelectedCells)
+                    {
+                        var c = cell as DataGridViewCell;
+                        c.Value = c.DefaultNewRowValue;
+                    }
+                }
+            }
+
+            if (e.Control && e.KeyCode == Keys.C)
+            {
+                // Puts the selection on the clipboard in the formats GetClipboardContent builds,
+                // which include tab-separated text and HTML.
+                DataObject contentData = GetClipboardContent();
+                Clipboard.SetDataObject(contentData);
+            }
+            else if (e.Control && e.KeyCode == Keys.V)
+            {
+                //Clipboard as table string to List
+                string text = Clipboard.GetData("HTML Format") as string;
+                // One inner list per table row, with cells in column order.
+                List<List<string>> cbParsedData = new List<List<string>>();
+
+                if (text != null)
+                {
+                    // HTML is preferred over plain text, so tables copied from a browser or
+                    // spreadsheet keep their cell boundaries. Only tr and td tags are recognised:
+                    // th cells are skipped, and a row without td cells is dropped.
+                    Regex rowMarker = new Regex(@"<( )*tr([^>])*>", RegexOptions.IgnoreCase);
+                    Regex cellMarker = new Regex(@"<( )*td([^>])*>", RegexOptions.IgnoreCase);
+                    for (Match row = rowMarker.Match(text); !string.IsNullOrEmpty(row.Value); row = row.NextMatch())
+                    {
+                        int rowStartIdx = row.Index + row.Length;
+                        int rowEndIdx = text.IndexOf("</tr>", rowStartIdx, StringComparison.InvariantCultureIgnoreCase);
+
+                        // The cell search is limited to the text between the row tag and its
+                        // closing tr tag.
+                        Match cell = cellMarker.Match(text, rowStartIdx, rowEndIdx - rowStartIdx);
+
+                        List<string> cbRow = new List<string>();
+                        for (; !string.IsNullOrEmpty(cell.Value); cell = cell.NextMatch())
+                        {
+                            int cellStartIdx = cell.Index + cell.Length;
+                            int cellEndIdx = text.IndexOf("</td>", cellStartIdx, StringComparison.InvariantCultureIgnoreCase);
+                            // The raw cell HTML is flattened next. br and li tags become a line
+                            // break, div and p tags a blank line, and &nbsp; a space; other tags
+                            // and entities stay in the text. Example: "a<br>b&nbsp;c" becomes "a",
+                            // CRLF, "b c".
+                            string cellValue = text.Substring(cellStartIdx, cellEndIdx - cellStartIdx);
+
+                            //To get text from plain html (remove tags)
+
+                            cellValue = Regex.Replace(cellValue, @"<( )*br( )*>", "\r\n", RegexOptions.IgnoreCase);
+                            cellValue = Regex.Replace(cellValue, @"<( )*li( )*>", "\r\n", RegexOptions.IgnoreCase);
+                            cellValue = Regex.Replace(cellValue, @"<( )*div([^>])*>", "\r\n\r\n", RegexOptions.IgnoreCase);
+                            cellValue = Regex.Replace(cellValue, @"<( )*p([^>])*>", "\r\n\r\n", RegexOptions.IgnoreCase);
+                            cellValue = cellValue.Replace("&nbsp;", " ");
+
+
+                            cbRow.Add(cellValue);
+                        }
+                        if (cbRow.Count > 0)
+                        {
+                            cbParsedData.Add(cbRow);
+                        }
+                    }
+                }
+                else
+                {
+                    var cbText = Clipboard.GetText();
+                    // Splits on '\n' only, so the '\r' of CRLF text stays at the end of each row's
+                    // last cell. Split always returns at least one element, so every line becomes
+                    // a row, including the empty one after a trailing newline.
+                    var rows = cbText.Split(new char[] { '\n' });
+                    foreach (var row in rows)
+                    {
+                        List<string> cellList = new List<string>(row.Split(new char[] { '\t' }));
+                        if (cellList.Count > 0)
+                        {
+                            cbParsedData.Add(cellList);
+                        }
+                    }
+                }
+
+                //Check whether add more row in dataGridView
+                int currentRowIdx = this.CurrentCell.RowIndex;
+                // Rows.Count - 1 keeps one row beyond the pasted block. Example: with current row
+                // 3, five parsed rows and 6 rows, 3+5 > 5, so 8-6+1 = 3 rows are added, giving 9.
+                if (currentRowIdx + cbParsedData.Count > this.Rows.Count - 1)
+                {
+                    int addRowCount = (currentRowIdx + cbParsedData.Count) - this.Rows.Count + 1;
+                    // Unbound grids add rows directly, and a BindingSource gets one AddNew per
+                    // row. Any other data source adds none, and the paste stops at the last row.
+                    if (this.DataSource == null)
+                    {
+                        this.Rows.Add(addRowCount);
+                    }
+                    else
+                    {
+                        try
+                        {
+                            BindingSource bs = this.DataSource as BindingSource;
+                            if (bs != null)
+                            {
+                                // Discards the current item's uncommitted edit before new items
+                                // are added.
+                                bs.CancelEdit();
+                                for (int i = 0; i < addRowCount; i++)
+                                {
+                                    var itm = bs.AddNew();
+                                }
+                            }
+                        }
+                        catch
+                        {
+                        }
+                    }
+                }
+
+
+                // The pasted block is anchored at the current cell. Values past the last column
+                // are dropped, read-only cells are kept, and failed conversions leave the cell as
+                // it was.
+                foreach (var row in cbParsedData)
+                {
+                    List<string> cbRow = row as List<string>;
+                    int cellIndex = this.CurrentCell.ColumnIndex;
+                    foreach (string cellValue in cbRow)
+                    {
+                        try
+                        {
+                            if (cellIndex < this.Columns.Count)
+                            {
+                                var cell = this[cellIndex, currentRowIdx] as DataGridViewCell;
+                                if (!cell.ReadOnly)
+                                {
+                                    cell.Value = Convert.ChangeType(cellValue, cell.ValueType);
+                                }
+                            }
+                        }
+                        catch
+                        {
+                        }
+                        cellIndex++;
+                    }
+
+                    currentRowIdx++;
+                    // Stops when rows run out, which happens when rows could not be added.
+                    if (currentRowIdx >= this.Rows.Count)
+                    {
+                        break;
+                    }
+                }
+            }
+        }
+    }
+}
