@@ -27,6 +27,22 @@ namespace ExtendedWebBrowser2
 
     #endregion
 
+    #region IShellUIHelper
+
+    /// <summary>
+    /// The shell's UI helper; dual, so its own methods follow IDispatch's. The gap keeps the twelve
+    /// methods before ShowBrowserUI, which must stay in its vtable slot.
+    /// </summary>
+    [Guid("729FE2F8-1EA8-11D1-8F85-00C04FC2FBE1"), InterfaceType(ComInterfaceType.InterfaceIsDual), ComImport, ComVisible(true)]
+    public interface IShellUIHelper
+    {
+        void _VtblGap1_12();
+        [return: MarshalAs(UnmanagedType.Struct)]
+        object ShowBrowserUI([In, MarshalAs(UnmanagedType.BStr)] string bstrName, [In, MarshalAs(UnmanagedType.Struct)] ref object pvarIn);
+    }
+
+    #endregion
+
     #region PopupBlockerFilterLevel Enum
 
     internal enum PopupBlockerFilterLevel
@@ -40,4 +56,8 @@ namespace ExtendedWebBrowser2
     #endregion
 
     public delegate void WebActionHandler(object sender, WebActionEventArgs e);
+
+    public class WebActionEventArgs : EventArgs
+    {
+    }
 }
