@@ -189,6 +189,8 @@ namespace ExtendedWebBrowser2
             _direNodes = new Dictionary<string, TreeNode>();
 
             string path = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
+            // Empty under Mono on Linux: the folder Windows keeps in the user's profile stands in.
+            if (path.Length == 0) path = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Favorites")).FullName;
             rootDirectory = path;
 
             DirectoryInfo rootDi = new DirectoryInfo(path);
