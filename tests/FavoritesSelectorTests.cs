@@ -9,21 +9,24 @@ using Xunit;
 
 namespace Tests
 {
-    public class FavoritesSelectorTests : IDisposable
+    /// <summary>
+    /// Puts a test's own entries into the Favorites folder and removes them afterwards.
+    /// </summary>
+    public class FavoritesFolder : IDisposable
     {
         // The folder InitNodes reads: ~/Favorites under Mono, where SpecialFolder.Favorites is "".
         static readonly string Favorites = Environment.GetFolderPath(Environment.SpecialFolder.Favorites).Length > 0
             ? Environment.GetFolderPath(Environment.SpecialFolder.Favorites)
             : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Favorites");
 
-        readonly string name = "zz-test-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        protected readonly string name = "zz-test-" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        string Entry(string suffix)
+        protected string Entry(string suffix)
         {
             return Path.Combine(Favorites, name + suffix);
         }
 
-        string Shortcut(string suffix, string url)
+        protected string Shortcut(string suffix, string url)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Entry(suffix)));
             File.WriteAllText(Entry(suffix), "[InternetShortcut]\r\nURL=" + url + "\r\n");
@@ -38,11 +41,15 @@ namespace Tests
             }
         }
 
-        static TreeNode Node(TreeNodeCollection nodes, string text)
+        protected static TreeNode Node(TreeNodeCollection nodes, string text)
         {
             return nodes.Cast<TreeNode>().Single(n => n.Text == text);
         }
 
+    }
+
+    public class FavoritesSelectorTests : FavoritesFolder
+    {
         [Fact]
         public void InitNodesListsFoldersAndShortcutsOnly()
         {

@@ -106,6 +106,7 @@ namespace ExtendedWebBrowser2
         /// command.
         /// </summary>
         private object mNullObj;
+        private FaviconFinder mFaviconFinder;
 
         [DllImport("user32.Dll")]
         public static extern void GetClassName(int h, System.Text.StringBuilder s, int nMaxCount);
@@ -118,6 +119,10 @@ namespace ExtendedWebBrowser2
                       
             InitializeComponent();
             InitializeImages();
+
+            mFaviconFinder = new FaviconFinder();
+            mFaviconFinder.SearchComplete += new EventHandler<FaviconFindEventArgs>(mFaviconFinder_SearchComplete);
+            mFaviconFinder.FaviconDownloaded += new EventHandler<FaviconDownloadedEventArgs>(mFaviconFinder_FaviconDownloaded);
 
             mTSMenuAdd.Click += new EventHandler(mTSMenuAdd_Click);
 
@@ -228,6 +233,7 @@ namespace ExtendedWebBrowser2
                         // no tag, and drag and GetUrl rely on that.
                         nd.Tag = fi;
                         treeView1.Nodes.Add(nd);
+                        mFaviconFinder.SearchFavicon(GetUrl(nd));
                     }
                 }
             }
@@ -268,10 +274,45 @@ namespace ExtendedWebBrowser2
                         nd.ToolTipText = fname;
                         nd.Tag = fi;
                         root.Nodes.Add(nd);
+                        mFaviconFinder.SearchFavicon(GetUrl(nd));
                     }
                 }
             }
 
+        }
+
+        private void mFaviconFinder_SearchComplete(object sender, FaviconFindEventArgs e)
+        {
+            if (e.Found) mFaviconFinder.DownLoadFavicon(e.FoundUrl, e.SearchUrl);
+        }
+
+        private void mFaviconFinder_FaviconDownloaded(object sender, FaviconDownloadedEventArgs e)
+        {
+            // Fires on a worker thread; the tree is changed on the UI thread, while it still exists.
+            if (e.Found && IsHandleCreated)
+            {
+                BeginInvoke(new MethodInvoker(delegate
+                {
+                    AddImage(e.Icon);
+                    SetNodeImage(treeView1.Nodes, e.SearchUrl, imageList1.Images.Count - 1);
+                }));
+            }
+        }
+
+        /// <summary>
+        /// Gives every shortcut node below nodes whose URL is url the image at index.
+        /// </summary>
+        private void SetNodeImage(TreeNodeCollection nodes, string url, int index)
+        {
+            foreach (TreeNode nd in nodes)
+            {
+                if (nd.Tag != null && GetUrl(nd) == url)
+                {
+                    nd.ImageIndex = index;
+                    nd.SelectedImageIndex = index;
+                }
+                SetNodeImage(nd.Nodes, url, index);
+            }
         }
 
         private void treeView1_MouseWheel(object sender, MouseEventArgs e)
