@@ -477,6 +477,17 @@ namespace YouTubeVideoScriptor
             base.OnCellPainting(e);
         }
 
+        protected override void OnCellBeginEdit(DataGridViewCellCancelEventArgs e)
+        {
+            // Mono begins an edit on Ctrl+C and Ctrl+V too; its text box would then copy or paste
+            // the one cell after the handler below has done the selection.
+            if ((ModifierKeys & Keys.Control) == Keys.Control)
+            {
+                e.Cancel = true;
+            }
+            base.OnCellBeginEdit(e);
+        }
+
         void VideoDataGridView_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
         {
             // Delete gives each selected cell the value a new row would start with.
