@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
-using System.Threading;
 using System.Windows.Forms;
 
 namespace Tests
@@ -45,15 +44,23 @@ namespace Tests
             Pump(done, 5000);
         }
 
+        /// <summary>
+        /// Runs the message loop, whose key handling PreviewKeyDown needs, until done() or the time
+        /// is up.
+        /// </summary>
         public static void Pump(Func<bool> done, int milliseconds)
         {
             Stopwatch watch = Stopwatch.StartNew();
-            while (!done() && watch.ElapsedMilliseconds < milliseconds)
+            using (ApplicationContext loop = new ApplicationContext())
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 20 })
             {
-                Application.DoEvents();
-                Thread.Sleep(20);
+                timer.Tick += delegate
+                {
+                    if (done() || watch.ElapsedMilliseconds >= milliseconds) loop.ExitThread();
+                };
+                timer.Start();
+                Application.Run(loop);
             }
-            Application.DoEvents();
         }
     }
 }
