@@ -152,7 +152,26 @@ namespace Tests
                 Assert.Equal(11, grid.RowCount);
                 // No cell editor is left holding the clipboard's raw text.
                 Assert.False(grid.IsCurrentCellInEditMode);
+
+                // A spreadsheet's CRLF lines and final line break leave no carriage return and no
+                // extra row.
+                Clipboard.SetText("x\r\ny\r\n");
+                Press(grid, Ctrl("v"), new[] { new[] { 0, 1 } }, () => (string)grid[0, 2].Value != "a2");
+                Assert.Equal(new object[] { "x", "y", "a3" }, new[] { grid[0, 1].Value, grid[0, 2].Value, grid[0, 3].Value });
             }
+
+            // With no rows there is no selection or current cell, and copy and paste do nothing.
+            VideoDataGridView empty = new VideoDataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false };
+            empty.Columns.Add("A", "A");
+            bool pressed = false;
+            empty.PreviewKeyDown += (s, e) => pressed |= e.KeyCode == Keys.V;
+            using (Form form = Xdotool.Show(empty))
+            {
+                empty.Focus();
+                Point over = Xdotool.Center(empty, empty.ClientRectangle);
+                Xdotool.Run(string.Format("mousemove {0} {1} sleep 0.2 {2}", over.X, over.Y, Ctrl("c") + " " + Ctrl("v")), () => pressed);
+            }
+            Assert.True(pressed);
         }
 
         [Fact]
@@ -165,14 +184,14 @@ namespace Tests
             table.Rows.Add("a1", 1);
             BindingSource source = new BindingSource { DataSource = table };
             VideoDataGridView grid = new VideoDataGridView { Dock = DockStyle.Fill, DataSource = source };
-            Clipboard.SetData("HTML Format", "Version:1.0\r\n<html><body><table><TR><TD>x<br>y</TD><TD>5</TD><TD>over</TD></TR>"
+            Clipboard.SetData("HTML Format", "Version:1.0\r\n<html><body><table><TR><TD>x<br><b>y</b> &amp; &lt;z&gt;</TD><TD>5</TD><TD>over</TD></TR>"
                 + "<tr><th>head</th></tr><tr><td>p&nbsp;q<p>r</td><td>6</td></tr></table></body></html>");
             using (Form form = Xdotool.Show(grid))
             {
                 Press(grid, Ctrl("v"), new[] { new[] { 0, 1 } }, () => source.Count > 2);
                 Assert.Equal(3, source.Count);
                 Assert.Equal(new object[] { "a0", 0 }, Row(grid, 0));
-                Assert.Equal(new object[] { "x\r\ny", 5 }, Row(grid, 1));
+                Assert.Equal(new object[] { "x\r\ny & <z>", 5 }, Row(grid, 1));
                 Assert.Equal(new object[] { "p q\r\n\r\nr", 6 }, Row(grid, 2));
             }
         }

@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using System.Data.SqlClient;
 using System;
 using System.Linq;
+using System.Net;
 using System.Windows.Forms;
 
 namespace YouTubeVideoScriptor
@@ -63,6 +64,12 @@ namespace YouTubeVideoScriptor
                 if (this.SelectedCells.Count > 1)
                 {
                     this.m_AutoFillMultipleCells = true;
+                    // A cancelled drag gets no drop to clear its indices, so the bounds start
+                    // afresh.
+                    this.m_AutoFillRowStartIndex = -1;
+                    this.m_AutoFillColumnStartIndex = -1;
+                    this.m_AutoFillRowStartIndex2 = -1;
+                    this.m_AutoFillColumnStartIndex2 = -1;
 
                     foreach (DataGridViewCell cell in this.SelectedCells)
                     {
@@ -133,9 +140,9 @@ namespace YouTubeVideoScriptor
                 // Over headers or empty space, the previous end cell is kept.
                 if ((columnIndex != -1) && (rowIndex != -1))
                 {
-                    // Pointing at the bottom row targets the row above it. This keeps the new-row
-                    // placeholder out when AllowUserToAddRows is on.
-                    if (rowIndex == this.RowCount - 1)
+                    // Pointing at the new-row placeholder, shown when AllowUserToAddRows is on,
+                    // targets the row above it.
+                    if (rowIndex == this.NewRowIndex)
                     {
                         rowIndex--;
                     }
@@ -428,6 +435,8 @@ namespace YouTubeVideoScriptor
                     Rectangle rect = new Rectangle(X, Y, width, height);
                     e.Graphics.DrawRectangle(pen, rect);
                     e.Graphics.DrawRectangle(pen2, rectangle);
+                    pen.Dispose();
+                    pen2.Dispose();
                 }
             }
             else
@@ -472,6 +481,8 @@ namespace YouTubeVideoScriptor
                     // The blue frame runs from the block's top-left cell to the far edge of its
                     // bottom-right cell.
                     e.Graphics.DrawRectangle(pen2, new Rectangle(rectangle.X, rectangle.Y, (rectangle0.X - rectangle.X) + rectangle0.Width, (rectangle0.Y - rectangle.Y) + rectangle0.Height));
+                    pen.Dispose();
+                    pen2.Dispose();
                 }
             }
             base.OnCellPainting(e);
@@ -506,11 +517,15 @@ namespace YouTubeVideoScriptor
             if (e.Control && e.KeyCode == Keys.C)
             {
                 // Puts the selection on the clipboard in the formats GetClipboardContent builds,
-                // which include tab-separated text and HTML.
+                // which include tab-separated text and HTML. With no cell selected there is no
+                // content, and the clipboard is left as it is.
                 DataObject contentData = GetClipboardContent();
-                Clipboard.SetDataObject(contentData);
+                if (contentData != null)
+                {
+                    Clipboard.SetDataObject(contentData);
+                }
             }
-            else if (e.Control && e.KeyCode == Keys.V)
+            else if (e.Control && e.KeyCode == Keys.V && this.CurrentCell != null)
             {
                 //Clipboard as table string to List
                 string text = Clipboard.GetData("HTML Format") as string;
@@ -539,9 +554,9 @@ namespace YouTubeVideoScriptor
                             int cellStartIdx = cell.Index + cell.Length;
                             int cellEndIdx = text.IndexOf("</td>", cellStartIdx, StringComparison.InvariantCultureIgnoreCase);
                             // The raw cell HTML is flattened next. br and li tags become a line
-                            // break, div and p tags a blank line, and &nbsp; a space; other tags
-                            // and entities stay in the text. Example: "a<br>b&nbsp;c" becomes "a",
-                            // CRLF, "b c".
+                            // break, div and p tags a blank line, other tags are removed, &nbsp;
+                            // becomes a space and other entities are decoded. Example:
+                            // "a<br><b>b</b>&nbsp;&amp;" becomes "a", CRLF, "b &".
                             string cellValue = text.Substring(cellStartIdx, cellEndIdx - cellStartIdx);
 
                             //To get text from plain html (remove tags)
@@ -550,7 +565,9 @@ namespace YouTubeVideoScriptor
                             cellValue = Regex.Replace(cellValue, @"<( )*li( )*>", "\r\n", RegexOptions.IgnoreCase);
                             cellValue = Regex.Replace(cellValue, @"<( )*div([^>])*>", "\r\n\r\n", RegexOptions.IgnoreCase);
                             cellValue = Regex.Replace(cellValue, @"<( )*p([^>])*>", "\r\n\r\n", RegexOptions.IgnoreCase);
+                            cellValue = Regex.Replace(cellValue, @"<[^>]*>", "");
                             cellValue = cellValue.Replace("&nbsp;", " ");
+                            cellValue = WebUtility.HtmlDecode(cellValue);
 
 
                             cbRow.Add(cellValue);
@@ -563,10 +580,13 @@ namespace YouTubeVideoScriptor
                 }
                 else
                 {
-                    var cbText = Clipboard.GetText();
-                    // Splits on '\n' only, so the '\r' of CRLF text stays at the end of each row's
-                    // last cell. Split always returns at least one element, so every line becomes
-                    // a row, including the empty one after a trailing newline.
+                    var cbText = Clipboard.GetText().Replace("\r\n", "\n");
+                    // Lines end in CRLF or '\n'. A final line break ends the last row and starts
+                    // no row of its own.
+                    if (cbText.EndsWith("\n"))
+                    {
+                        cbText = cbText.Remove(cbText.Length - 1);
+                    }
                     var rows = cbText.Split(new char[] { '\n' });
                     foreach (var row in rows)
                     {
