@@ -83,8 +83,7 @@ namespace ExtendedWebBrowser2
 
             lock (_sync)
             {
-                // A cached hit is reported, but the search still runs and SearchComplete fires
-                // again.
+                // A cached hit is reported without another search.
                 if (_urlDictionary.ContainsKey(txt))
                 {
                     if (SearchComplete != null)
@@ -92,6 +91,7 @@ namespace ExtendedWebBrowser2
 
                         SearchComplete(this, new FaviconFindEventArgs(true, _urlDictionary[txt], txt));
                     }
+                    return;
                 }
             }
 
@@ -210,6 +210,7 @@ namespace ExtendedWebBrowser2
                             // GetHicon creates a native handle that Icon.FromHandle does not take
                             // ownership of, so it is not released when the Icon is disposed.
                             ic = Icon.FromHandle(bm.GetHicon());
+                            bm.Dispose();
                         }
                     }
                 }
