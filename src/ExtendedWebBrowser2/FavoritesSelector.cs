@@ -7,8 +7,6 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-using ExtendedWebBrowser2;
-
 namespace ExtendedWebBrowser2
 {
     internal partial class FavoritesSelector : UserControl
@@ -478,8 +476,6 @@ namespace ExtendedWebBrowser2
                     bPopped = true;
                 }
 
-                if (mBrowser == null) return;
-
                 // The browser's ActiveX object supplies the host window handle; the command goes
                 // to the child of its first child window.
                 IOleWindow w = mBrowser.ActiveXInstance as IOleWindow;
@@ -489,16 +485,14 @@ namespace ExtendedWebBrowser2
                 w.GetWindow(ref hWnd);
                 if (hWnd.ToInt32() == 0) return;
 
-                IntPtr ieFrame = IntPtr.Zero;
-                ieFrame = GetWindow(hWnd, GW_CHILD);
+                IntPtr ieFrame = GetWindow(hWnd, GW_CHILD);
                 if (ieFrame.ToInt32() == 0) return;
 
                 IntPtr topWnd = GetWindow(ieFrame, GW_CHILD);
                 if (topWnd.ToInt32() != 0)
                 {
                     HandleRef wr = new HandleRef(this.TopLevelControl, topWnd);
-                    IntPtr param_d = IntPtr.Zero;
-                    IntPtr retval = SendMessage(wr, WM_COMMAND, (IntPtr)ID_IE_CONTEXTMENU_ADDFAV, param_d);
+                    SendMessage(wr, WM_COMMAND, (IntPtr)ID_IE_CONTEXTMENU_ADDFAV, IntPtr.Zero);
                     // Reloads the tree so a bookmark added in the dialog shows up.
                     InitNodes();
 
@@ -507,7 +501,6 @@ namespace ExtendedWebBrowser2
 
         private int ShellUIHelperMiscCommands(string scommand)
         {
-            int iRetVal = 0;
             // Passing true makes GetTypeFromCLSID throw if the shell helper class is not
             // registered.
             System.Type oType = System.Type.GetTypeFromCLSID(CLSID_ShellUIHelper, true);
@@ -517,7 +510,7 @@ namespace ExtendedWebBrowser2
             oInstance.ShowBrowserUI(scommand, ref mNullObj);
 
             // Always returns 0; failures surface as exceptions from the COM calls.
-            return iRetVal;
+            return 0;
 
         }
 
