@@ -35,8 +35,8 @@ namespace YouTubeVideoScriptor
         /// <summary>
         /// Bottom-right cell of the source block, read only in multi-cell mode.
         /// </summary>
-        private int m_AutoFillRowStartIndex2;
-        private int m_AutoFillColumnStartIndex2;
+        private int m_AutoFillRowBlockEndIndex;
+        private int m_AutoFillColumnBlockEndIndex;
 
         public VideoDataGridView()
             : base()
@@ -68,8 +68,8 @@ namespace YouTubeVideoScriptor
                     // afresh.
                     this.m_AutoFillRowStartIndex = -1;
                     this.m_AutoFillColumnStartIndex = -1;
-                    this.m_AutoFillRowStartIndex2 = -1;
-                    this.m_AutoFillColumnStartIndex2 = -1;
+                    this.m_AutoFillRowBlockEndIndex = -1;
+                    this.m_AutoFillColumnBlockEndIndex = -1;
 
                     foreach (DataGridViewCell cell in this.SelectedCells)
                     {
@@ -78,9 +78,9 @@ namespace YouTubeVideoScriptor
                             this.m_AutoFillRowStartIndex = cell.RowIndex;
                         }
 
-                        if (this.m_AutoFillRowStartIndex2 == -1 || cell.RowIndex >= this.m_AutoFillRowStartIndex2)
+                        if (this.m_AutoFillRowBlockEndIndex == -1 || cell.RowIndex >= this.m_AutoFillRowBlockEndIndex)
                         {
-                            this.m_AutoFillRowStartIndex2 = cell.RowIndex;
+                            this.m_AutoFillRowBlockEndIndex = cell.RowIndex;
                         }
 
                         if (this.m_AutoFillColumnStartIndex == -1 || cell.ColumnIndex <= this.m_AutoFillColumnStartIndex)
@@ -88,15 +88,15 @@ namespace YouTubeVideoScriptor
                             this.m_AutoFillColumnStartIndex = cell.ColumnIndex;
                         }
 
-                        if (this.m_AutoFillColumnStartIndex2 == -1 || cell.ColumnIndex >= this.m_AutoFillColumnStartIndex2)
+                        if (this.m_AutoFillColumnBlockEndIndex == -1 || cell.ColumnIndex >= this.m_AutoFillColumnBlockEndIndex)
                         {
-                            this.m_AutoFillColumnStartIndex2 = cell.ColumnIndex;
+                            this.m_AutoFillColumnBlockEndIndex = cell.ColumnIndex;
                         }
 
                         // The end starts at the block's bottom-right, so before any drag-over the
                         // target equals the source.
-                        this.m_AutoFillRowEndIndex = this.m_AutoFillRowStartIndex2;
-                        this.m_AutoFillColumnEndIndex = this.m_AutoFillColumnStartIndex2;
+                        this.m_AutoFillRowEndIndex = this.m_AutoFillRowBlockEndIndex;
+                        this.m_AutoFillColumnEndIndex = this.m_AutoFillColumnBlockEndIndex;
                     }
                 }
                 else
@@ -120,8 +120,8 @@ namespace YouTubeVideoScriptor
                 this.m_AutoFillColumnStartIndex = -1;
                 this.m_AutoFillRowEndIndex = -1;
                 this.m_AutoFillColumnEndIndex = -1;
-                this.m_AutoFillColumnStartIndex2 = -1;
-                this.m_AutoFillRowStartIndex2 = -1;
+                this.m_AutoFillColumnBlockEndIndex = -1;
+                this.m_AutoFillRowBlockEndIndex = -1;
             }
             base.OnMouseDown(e);
         }
@@ -157,26 +157,26 @@ namespace YouTubeVideoScriptor
                         this.m_AutoFillRowEndIndex = rowIndex;
                         // With the pointer left or right of the block, the fill runs sideways, so
                         // the end row is pinned to the block's bottom row.
-                        if (columnIndex > this.m_AutoFillColumnStartIndex2 || columnIndex < this.m_AutoFillColumnStartIndex)
+                        if (columnIndex > this.m_AutoFillColumnBlockEndIndex || columnIndex < this.m_AutoFillColumnStartIndex)
                         {
-                            this.m_AutoFillRowEndIndex = this.m_AutoFillRowStartIndex2;
+                            this.m_AutoFillRowEndIndex = this.m_AutoFillRowBlockEndIndex;
                         }
-                        else if (rowIndex > this.m_AutoFillRowStartIndex2 || columnIndex < this.m_AutoFillRowStartIndex)
+                        else if (rowIndex > this.m_AutoFillRowBlockEndIndex || columnIndex < this.m_AutoFillRowStartIndex)
                         {
-                            this.m_AutoFillColumnEndIndex = this.m_AutoFillColumnStartIndex2;
+                            this.m_AutoFillColumnEndIndex = this.m_AutoFillColumnBlockEndIndex;
                         }
 
                         // A pointer coordinate inside the block's span snaps to the block's far
                         // edge. The target then extends the block along rows or along columns.
-                        if (rowIndex >= this.m_AutoFillRowStartIndex && rowIndex <= this.m_AutoFillRowStartIndex2)
+                        if (rowIndex >= this.m_AutoFillRowStartIndex && rowIndex <= this.m_AutoFillRowBlockEndIndex)
                         {
-                            this.m_AutoFillRowEndIndex = this.m_AutoFillRowStartIndex2;
+                            this.m_AutoFillRowEndIndex = this.m_AutoFillRowBlockEndIndex;
                         }
 
 
-                        if (columnIndex >= this.m_AutoFillColumnStartIndex && columnIndex <= this.m_AutoFillColumnStartIndex2)
+                        if (columnIndex >= this.m_AutoFillColumnStartIndex && columnIndex <= this.m_AutoFillColumnBlockEndIndex)
                         {
-                            this.m_AutoFillColumnEndIndex = this.m_AutoFillColumnStartIndex2;
+                            this.m_AutoFillColumnEndIndex = this.m_AutoFillColumnBlockEndIndex;
                         }
                     }
 
@@ -200,9 +200,9 @@ namespace YouTubeVideoScriptor
                     // Every other cell in the rectangle between source and end receives this
                     // value, in any drag direction.
                     object value = this[this.m_AutoFillColumnStartIndex, this.m_AutoFillRowStartIndex].Value; 
-                    int num;
+                    int minH;
                     int minW;
-                    int num3;
+                    int maxH;
                     int maxW;
 
                     // Normalised to min and max, so dragging up or left fills the same way as
@@ -220,16 +220,16 @@ namespace YouTubeVideoScriptor
 
                     if (this.m_AutoFillRowStartIndex > this.m_AutoFillRowEndIndex)
                     {
-                        num = this.m_AutoFillRowEndIndex;
-                        num3 = this.m_AutoFillRowStartIndex;
+                        minH = this.m_AutoFillRowEndIndex;
+                        maxH = this.m_AutoFillRowStartIndex;
                     }
                     else
                     {
-                        num = this.m_AutoFillRowStartIndex;
-                        num3 = this.m_AutoFillRowEndIndex;
+                        minH = this.m_AutoFillRowStartIndex;
+                        maxH = this.m_AutoFillRowEndIndex;
                     }
 
-                    for (int H = num; H <= num3; H++)
+                    for (int H = minH; H <= maxH; H++)
                     {
                         for (int W = minW; W <= maxW; W++)
                         {
@@ -265,13 +265,13 @@ namespace YouTubeVideoScriptor
                     // block's first row, so copies must be written in order. Example: block rows
                     // 2–3 dragged to row 7 reads offsets 0,1,2,1, so rows 4–7 get the values of
                     // rows 2,3,2,3.
-                    if (m_AutoFillRowEndIndex > m_AutoFillRowStartIndex2)
+                    if (m_AutoFillRowEndIndex > m_AutoFillRowBlockEndIndex)
                     {
-                        int totalCount = m_AutoFillRowStartIndex2 - m_AutoFillRowStartIndex + 1;
+                        int totalCount = m_AutoFillRowBlockEndIndex - m_AutoFillRowStartIndex + 1;
                         int currentCount = 0;
-                        for (int H = m_AutoFillRowStartIndex2 + 1; H <= m_AutoFillRowEndIndex; H++)
+                        for (int H = m_AutoFillRowBlockEndIndex + 1; H <= m_AutoFillRowEndIndex; H++)
                         {
-                            for (int W = m_AutoFillColumnStartIndex; W <= m_AutoFillColumnStartIndex2; W++)
+                            for (int W = m_AutoFillColumnStartIndex; W <= m_AutoFillColumnBlockEndIndex; W++)
                             {
                                 object value = this[W, m_AutoFillRowStartIndex + currentCount].Value; 
                                 try
@@ -292,13 +292,13 @@ namespace YouTubeVideoScriptor
                     }
                     else if (m_AutoFillRowEndIndex < m_AutoFillRowStartIndex)
                     {
-                        int totalCount = m_AutoFillRowStartIndex2 - m_AutoFillRowStartIndex + 1;
+                        int totalCount = m_AutoFillRowBlockEndIndex - m_AutoFillRowStartIndex + 1;
                         int currentCount = 0;
                         for (int H = m_AutoFillRowStartIndex - 1; H >= m_AutoFillRowEndIndex; H--)
                         {
-                            for (int W = m_AutoFillColumnStartIndex; W <= m_AutoFillColumnStartIndex2; W++)
+                            for (int W = m_AutoFillColumnStartIndex; W <= m_AutoFillColumnBlockEndIndex; W++)
                             {
-                                object value = this[W, m_AutoFillRowStartIndex2 - currentCount].Value; 
+                                object value = this[W, m_AutoFillRowBlockEndIndex - currentCount].Value; 
                                 try
                                 {
 
@@ -321,13 +321,13 @@ namespace YouTubeVideoScriptor
                         // The end row lies within the block, so the fill is sideways. The block's
                         // columns repeat to the right over its own rows, using the same offset
                         // cycle as the downward case.
-                        if (m_AutoFillColumnEndIndex > m_AutoFillColumnStartIndex2)
+                        if (m_AutoFillColumnEndIndex > m_AutoFillColumnBlockEndIndex)
                         {
-                            int totalCount = m_AutoFillColumnStartIndex2 - m_AutoFillColumnStartIndex + 1;
+                            int totalCount = m_AutoFillColumnBlockEndIndex - m_AutoFillColumnStartIndex + 1;
                             int currentCount = 0;
-                            for (int W = m_AutoFillColumnStartIndex2 + 1; W <= m_AutoFillColumnEndIndex; W++)
+                            for (int W = m_AutoFillColumnBlockEndIndex + 1; W <= m_AutoFillColumnEndIndex; W++)
                             {
-                                for (int H = this.m_AutoFillRowStartIndex; H <= m_AutoFillRowStartIndex2; H++)
+                                for (int H = this.m_AutoFillRowStartIndex; H <= m_AutoFillRowBlockEndIndex; H++)
                                 {
                                     object value = this[m_AutoFillColumnStartIndex + currentCount, H].Value; 
                                     try
@@ -348,13 +348,13 @@ namespace YouTubeVideoScriptor
                         }
                         else if (m_AutoFillColumnEndIndex < m_AutoFillColumnStartIndex)
                         {
-                            int totalCount = m_AutoFillColumnStartIndex2 - m_AutoFillColumnStartIndex + 1;
+                            int totalCount = m_AutoFillColumnBlockEndIndex - m_AutoFillColumnStartIndex + 1;
                             int currentCount = 0;
                             for (int W = m_AutoFillColumnStartIndex - 1; W >= m_AutoFillColumnEndIndex; W--)
                             {
-                                for (int H = this.m_AutoFillRowStartIndex; H <= m_AutoFillRowStartIndex2; H++)
+                                for (int H = this.m_AutoFillRowStartIndex; H <= m_AutoFillRowBlockEndIndex; H++)
                                 {
-                                    object value = this[m_AutoFillColumnStartIndex2 - currentCount, H].Value;
+                                    object value = this[m_AutoFillColumnBlockEndIndex - currentCount, H].Value;
                                     try
                                     {
                                         if (!this[W, H].ReadOnly)
@@ -382,8 +382,8 @@ namespace YouTubeVideoScriptor
             this.m_AutoFillColumnStartIndex = -1;
             this.m_AutoFillRowEndIndex = -1;
             this.m_AutoFillColumnEndIndex = -1;
-            this.m_AutoFillColumnStartIndex2 = -1;
-            this.m_AutoFillRowStartIndex2 = -1;
+            this.m_AutoFillColumnBlockEndIndex = -1;
+            this.m_AutoFillRowBlockEndIndex = -1;
             this.Invalidate();
             this.EndEdit();
             base.OnDragDrop(drgevent);
@@ -401,42 +401,42 @@ namespace YouTubeVideoScriptor
                    (this.m_AutoFillRowStartIndex != -1)) &&
                    ((this.m_AutoFillColumnEndIndex != -1) && (this.m_AutoFillRowEndIndex != -1)))
                 {
-                    Pen pen = new Pen(Color.Red, 1f);
-                    Pen pen2 = new Pen(Color.Blue, 2f);
-                    Rectangle rectangle = this.GetCellDisplayRectangle(this.m_AutoFillColumnStartIndex, this.m_AutoFillRowStartIndex, false);
-                    Rectangle rectangle2 = this.GetCellDisplayRectangle(this.m_AutoFillColumnEndIndex, this.m_AutoFillRowEndIndex, false);
+                    Pen rangePen = new Pen(Color.Red, 1f);
+                    Pen sourcePen = new Pen(Color.Blue, 2f);
+                    Rectangle startRect = this.GetCellDisplayRectangle(this.m_AutoFillColumnStartIndex, this.m_AutoFillRowStartIndex, false);
+                    Rectangle endRect = this.GetCellDisplayRectangle(this.m_AutoFillColumnEndIndex, this.m_AutoFillRowEndIndex, false);
 
                     // Spans from the leftmost to the rightmost of the two cells. Example: source
                     // at X=100 and target at X=200 with width 60 give X=100, width 160.
                     int width, X;
-                    if (rectangle2.X > rectangle.X)
+                    if (endRect.X > startRect.X)
                     {
-                        width = (rectangle2.X - rectangle.X) + rectangle2.Width;
-                        X = rectangle.X;
+                        width = (endRect.X - startRect.X) + endRect.Width;
+                        X = startRect.X;
                     }
                     else
                     {
-                        width = (rectangle.X - rectangle2.X) + rectangle.Width;
-                        X = rectangle2.X;
+                        width = (startRect.X - endRect.X) + startRect.Width;
+                        X = endRect.X;
                     }
 
                     int height, Y;
-                    if (rectangle2.Y > rectangle.Y)
+                    if (endRect.Y > startRect.Y)
                     {
-                        height = (rectangle2.Y - rectangle.Y) + rectangle2.Height;
-                        Y = rectangle.Y;
+                        height = (endRect.Y - startRect.Y) + endRect.Height;
+                        Y = startRect.Y;
                     }
                     else
                     {
-                        height = (rectangle.Y - rectangle2.Y) + rectangle.Height;
-                        Y = rectangle2.Y;
+                        height = (startRect.Y - endRect.Y) + startRect.Height;
+                        Y = endRect.Y;
                     }
 
                     Rectangle rect = new Rectangle(X, Y, width, height);
-                    e.Graphics.DrawRectangle(pen, rect);
-                    e.Graphics.DrawRectangle(pen2, rectangle);
-                    pen.Dispose();
-                    pen2.Dispose();
+                    e.Graphics.DrawRectangle(rangePen, rect);
+                    e.Graphics.DrawRectangle(sourcePen, startRect);
+                    rangePen.Dispose();
+                    sourcePen.Dispose();
                 }
             }
             else
@@ -446,43 +446,43 @@ namespace YouTubeVideoScriptor
                     this.m_AutoFillColumnEndIndex != -1 &&
                     this.m_AutoFillRowEndIndex != -1)
                 {
-                    Pen pen = new Pen(Color.Red, 1f);
-                    Pen pen2 = new Pen(Color.Blue, 2f);
-                    Rectangle rectangle = this.GetCellDisplayRectangle(m_AutoFillColumnStartIndex, m_AutoFillRowStartIndex, false);
-                    Rectangle rectangle0 = this.GetCellDisplayRectangle(m_AutoFillColumnStartIndex2, m_AutoFillRowStartIndex2, false);
-                    Rectangle rectangle2 = this.GetCellDisplayRectangle(this.m_AutoFillColumnEndIndex, this.m_AutoFillRowEndIndex, false);
+                    Pen rangePen = new Pen(Color.Red, 1f);
+                    Pen sourcePen = new Pen(Color.Blue, 2f);
+                    Rectangle startRect = this.GetCellDisplayRectangle(m_AutoFillColumnStartIndex, m_AutoFillRowStartIndex, false);
+                    Rectangle blockEndRect = this.GetCellDisplayRectangle(m_AutoFillColumnBlockEndIndex, m_AutoFillRowBlockEndIndex, false);
+                    Rectangle endRect = this.GetCellDisplayRectangle(this.m_AutoFillColumnEndIndex, this.m_AutoFillRowEndIndex, false);
 
                     int width, X;
-                    if (rectangle2.X > rectangle.X)
+                    if (endRect.X > startRect.X)
                     {
-                        width = (rectangle2.X - rectangle.X) + rectangle2.Width;
-                        X = rectangle.X;
+                        width = (endRect.X - startRect.X) + endRect.Width;
+                        X = startRect.X;
                     }
                     else
                     {
-                        width = (rectangle.X - rectangle2.X) + rectangle.Width;
-                        X = rectangle2.X;
+                        width = (startRect.X - endRect.X) + startRect.Width;
+                        X = endRect.X;
                     }
 
                     int height, Y;
-                    if (rectangle2.Y > rectangle.Y)
+                    if (endRect.Y > startRect.Y)
                     {
-                        height = (rectangle2.Y - rectangle.Y) + rectangle2.Height;
-                        Y = rectangle.Y;
+                        height = (endRect.Y - startRect.Y) + endRect.Height;
+                        Y = startRect.Y;
                     }
                     else
                     {
-                        height = (rectangle.Y - rectangle2.Y) + rectangle.Height;
-                        Y = rectangle2.Y;
+                        height = (startRect.Y - endRect.Y) + startRect.Height;
+                        Y = endRect.Y;
                     }
 
                     Rectangle rect = new Rectangle(X, Y, width, height);
-                    e.Graphics.DrawRectangle(pen, rect);
+                    e.Graphics.DrawRectangle(rangePen, rect);
                     // The blue frame runs from the block's top-left cell to the far edge of its
                     // bottom-right cell.
-                    e.Graphics.DrawRectangle(pen2, new Rectangle(rectangle.X, rectangle.Y, (rectangle0.X - rectangle.X) + rectangle0.Width, (rectangle0.Y - rectangle.Y) + rectangle0.Height));
-                    pen.Dispose();
-                    pen2.Dispose();
+                    e.Graphics.DrawRectangle(sourcePen, new Rectangle(startRect.X, startRect.Y, (blockEndRect.X - startRect.X) + blockEndRect.Width, (blockEndRect.Y - startRect.Y) + blockEndRect.Height));
+                    rangePen.Dispose();
+                    sourcePen.Dispose();
                 }
             }
             base.OnCellPainting(e);
@@ -506,10 +506,9 @@ namespace YouTubeVideoScriptor
             {
                 if (this.SelectedCells.Count > 0)
                 {
-                    foreach (var cell in this.SelectedCells)
+                    foreach (DataGridViewCell cell in this.SelectedCells)
                     {
-                        var c = cell as DataGridViewCell;
-                        c.Value = c.DefaultNewRowValue;
+                        cell.Value = cell.DefaultNewRowValue;
                     }
                 }
             }
@@ -623,7 +622,7 @@ namespace YouTubeVideoScriptor
                                 bs.CancelEdit();
                                 for (int i = 0; i < addRowCount; i++)
                                 {
-                                    var itm = bs.AddNew();
+                                    bs.AddNew();
                                 }
                             }
                         }
@@ -637,9 +636,8 @@ namespace YouTubeVideoScriptor
                 // The pasted block is anchored at the current cell. Values past the last column
                 // are dropped, read-only cells are kept, and failed conversions leave the cell as
                 // it was.
-                foreach (var row in cbParsedData)
+                foreach (List<string> cbRow in cbParsedData)
                 {
-                    List<string> cbRow = row as List<string>;
                     int cellIndex = this.CurrentCell.ColumnIndex;
                     foreach (string cellValue in cbRow)
                     {
@@ -647,7 +645,7 @@ namespace YouTubeVideoScriptor
                         {
                             if (cellIndex < this.Columns.Count)
                             {
-                                var cell = this[cellIndex, currentRowIdx] as DataGridViewCell;
+                                var cell = this[cellIndex, currentRowIdx];
                                 if (!cell.ReadOnly)
                                 {
                                     cell.Value = Convert.ChangeType(cellValue, cell.ValueType);
