@@ -161,7 +161,7 @@ namespace YouTubeVideoScriptor
                         {
                             this.m_AutoFillRowEndIndex = this.m_AutoFillRowBlockEndIndex;
                         }
-                        else if (rowIndex > this.m_AutoFillRowBlockEndIndex || columnIndex < this.m_AutoFillRowStartIndex)
+                        else if (rowIndex > this.m_AutoFillRowBlockEndIndex || rowIndex < this.m_AutoFillRowStartIndex)
                         {
                             this.m_AutoFillColumnEndIndex = this.m_AutoFillColumnBlockEndIndex;
                         }
